@@ -705,7 +705,7 @@ public class GameController : MonoBehaviour {
                     ColController colController = collider2D.gameObject.GetComponent<ColController>();
                     if (swapCols && colController.Col > 0) {
                         SwapCols(colController.Col, colController.Col - 1);
-                    } else if (colController.Col < colObjects.Length - 1) {
+                    } else if (!swapCols && colController.Col < colObjects.Length - 1) {
                         SwapCols(colController.Col, colController.Col + 1);
                     }
                 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -27,5 +30,67 @@ static class Harness
         Application.persistentDataPath = folder ?? Directory.CreateTempSubdirectory("game").FullName;
         Console.SetOut(Log = new StringWriter());
         return Application.persistentDataPath;
+    }
+
+    // Starts the example on the map; a player who has seen the tutorial unless told otherwise.
+    public static string Start(string folder = null, bool seenTutorial = true)
+    {
+        folder = Restart(folder);
+        Program.Start(folder);
+        DataManager.Instance.PlayerData.HasSeenTutorial |= seenTutorial;
+        return folder;
+    }
+
+    public static void Run(params string[] lines)
+    {
+        foreach (string line in lines) Program.Command(line);
+    }
+
+    public static string Show() { return Program.Show(); }
+
+    public static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 3000 && !done(); i++) Engine.Step();
+        Assert.True(done());
+    }
+
+    public static T Find<T>() { return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(); }
+
+    public static PlayerLevelData Level(int episode, int level) { return DataManager.Instance.PlayerData.Episodes[episode].Levels[level]; }
+
+    // The falling pair.
+    public static List<GameSymbol> Falling()
+    {
+        IList items = (IList)typeof(GameController).GetField("currentItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Find<GameController>());
+        return items.Cast<GameSymbol>().ToList();
+    }
+
+    // The symbols stacked on the column in slot 0 to 3, bottom to top.
+    public static List<GameSymbol> Pile(int slot)
+    {
+        ColController col = UnityEngine.Object.FindObjectsOfType<ColController>().Single(c => c.Col == slot);
+        return col.transform.Cast<Transform>().Select(t => t.GetComponent<GameSymbol>()).OrderBy(s => s.transform.position.y).ToList();
+    }
+
+    public static int[] Symbols(int slot) { return Pile(slot).Select(s => s.SymbolIndex).ToArray(); }
+
+    // Sets a falling symbol as if it had spawned with this symbol over this slot, at this height.
+    public static void Put(GameSymbol symbol, int slot, int index, float y = 990)
+    {
+        symbol.Col = slot;
+        symbol.SymbolIndex = index;
+        symbol.transform.position = new Vector3(Scenes.SlotX(slot), y, 0);
+    }
+
+    // A symbol other than the top of the slot's pile and other than a magnet.
+    public static int Other(int slot) { return Pile(slot).Count > 0 && Pile(slot).Last().SymbolIndex == 0 ? 1 : 0; }
+    public static int Top(int slot) { return Pile(slot).Last().SymbolIndex; }
+
+    // Swipes down and steps until the falling pair has landed and the next one falls.
+    public static void Drop()
+    {
+        List<GameSymbol> pair = Falling();
+        Run("swipe down 0");
+        Until(() => Falling().Count > 0 && !Falling().Intersect(pair).Any());
     }
 }

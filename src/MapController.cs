@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// The levels map, scene 0. It sets up the data at the first start and starts the level that a
+/// map button picks.
+/// </summary>
+public class MapController : MonoBehaviour
+{
+    void Start()
+    {
+        if (!DataManager.Instance.Initialized)
+        {
+            DataManager.Instance.Initialize();
+        }
+        else
+        {
+            IABHandler.Instance.CheckLoadInterstetial();
+        }
+    }
+
+    /// <summary>
+    /// A tier of 0 or more is level tier of episode speed; a negative tier is speed level speed.
+    /// A level that the player still holds locked does not start.
+    /// </summary>
+    public void PlayLevel(int tier, int speed)
+    {
+        PlayerData playerData = DataManager.Instance.PlayerData;
+        PlayerLevelData level = tier < 0 ? playerData.Episodes[3].Levels[speed] : playerData.Episodes[speed].Levels[tier];
+        if (level.IsLocked)
+        {
+            return;
+        }
+        DataManager.Instance.IsTutorial = false;
+        DataManager.Instance.PlayLevel(speed, tier, tier >= 0);
+        Application.LoadLevel(1);
+    }
+}
