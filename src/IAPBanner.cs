@@ -27,6 +27,10 @@ public class IAPBanner : MonoBehaviour
     {
         Animator anim = GetComponent<Animator>();
         anim.SetTrigger("enter");
+        if (SoomlaStore.Initialized)
+        {
+            onSoomlaStoreInitialized();
+        }
     }
 
     public void onSoomlaStoreInitialized()
