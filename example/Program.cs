@@ -81,7 +81,7 @@ public static class Program
         button.onClick.Invoke();
     }
 
-    /// <summary>The screen as text: dialogs, texts, buttons, and the board bottom to top.</summary>
+    /// <summary>The screen as text: dialogs, texts, buttons, and the board bottom to top with the tutorial's hand.</summary>
     public static string Show()
     {
         StringBuilder screen = new StringBuilder();
@@ -99,6 +99,8 @@ public static class Program
                 screen.Append(" " + symbol.Renderer.sprite.name);
             screen.AppendLine();
         }
+        foreach (Animator hand in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.gameObject.name == "TutorialHand"))
+            screen.AppendLine("tutorial hand over column " + ((hand.transform.position.x - Scenes.SlotX(0)) / 100).ToString("0"));
         IList falling = (IList)typeof(GameController).GetField("currentItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
         foreach (GameSymbol symbol in falling)
             screen.AppendLine("falling " + symbol.Renderer.sprite.name + " over column " + symbol.Col + " at height " + symbol.transform.position.y.ToString("0"));

@@ -30,8 +30,21 @@ public class MapController : MonoBehaviour
         {
             return;
         }
-        DataManager.Instance.IsTutorial = false;
-        DataManager.Instance.PlayLevel(speed, tier, tier >= 0);
+        if (!playerData.HasSeenTutorial)
+        {
+            // A new player plays the tutorial first; its game-over dialog starts the picked level.
+            DataManager.Instance.TutorialSavedTier = tier;
+            DataManager.Instance.TutorialSavedSpeed = speed;
+            playerData.HasSeenTutorial = true;
+            DataManager.Instance.InvalidateData();
+            DataManager.Instance.IsTutorial = true;
+            DataManager.Instance.PlayLevel(0, 0, false);
+        }
+        else
+        {
+            DataManager.Instance.IsTutorial = false;
+            DataManager.Instance.PlayLevel(speed, tier, tier >= 0);
+        }
         Application.LoadLevel(1);
     }
 }

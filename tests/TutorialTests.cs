@@ -1,0 +1,79 @@
+using Xunit;
+using static Harness;
+
+public class TutorialTests
+{
+    // Waits for the hand over the slot, then makes the swipes.
+    static void Step(int handSlot, params string[] swipes)
+    {
+        Until(() => Show().Contains("tutorial hand over column " + handSlot));
+        foreach (string swipe in swipes) Run("swipe " + swipe);
+    }
+
+    static void WinTutorial()
+    {
+        Step(0, "right 0", "right 2", "down 0");
+        Step(0, "right 0");
+        Step(1, "left 1");
+        Step(0, "right 0");
+        Until(() => Show().Contains("text Title: YOU WIN!"));
+    }
+
+    [Fact]
+    public void ANewPlayersFirstPickOpensTheTutorial()
+    {
+        string folder = Start(seenTutorial: false);
+        Run("click Level1-0", "frames 1");
+        Assert.True(DataManager.Instance.IsTutorial);
+        Assert.Equal(0, DataManager.Instance.TutorialSavedTier);
+        Assert.Equal(1, DataManager.Instance.TutorialSavedSpeed);
+        Assert.Contains("dialog TutorialHelpDialog", Show());
+        Assert.Equal(new[] { 1, 4, 2, 1 }, new[] { Top(0), Top(1), Top(2), Top(3) });
+        Assert.Equal((1, 1), (Falling()[0].SymbolIndex, Falling()[0].Col));
+        Assert.Equal((2, 3), (Falling()[1].SymbolIndex, Falling()[1].Col));
+        float y = Falling()[0].transform.position.y;
+        Run("frames 30");
+        Assert.Equal(y, Falling()[0].transform.position.y);
+        Run("click HelpOk", "frames 20");
+        Assert.DoesNotContain("dialog", Show());
+        Assert.True(Falling()[0].transform.position.y < y);
+        Restart(folder);
+        DataManager.Instance.Initialize();
+        Assert.True(DataManager.Instance.PlayerData.HasSeenTutorial);
+    }
+
+    [Fact]
+    public void OnlyTheExpectedSwipesCountAndTheyWinTheTutorial()
+    {
+        Start(seenTutorial: false);
+        Run("click Level1-0", "frames 1", "click HelpOk");
+        Step(0, "left 1", "right 1");
+        float y = Falling()[0].transform.position.y;
+        Run("frames 30");
+        Assert.Equal(y, Falling()[0].transform.position.y);
+        Assert.Equal(new[] { 1, 4, 2, 1 }, new[] { Top(0), Top(1), Top(2), Top(3) });
+        WinTutorial();
+        Assert.DoesNotContain("interstitial shown", Log.ToString());
+    }
+
+    [Fact]
+    public void TheTutorialsEndPlaysThePickedLevel()
+    {
+        Start(seenTutorial: false);
+        Run("click Level1-0", "frames 1", "click HelpOk");
+        WinTutorial();
+        string screen = Show();
+        Assert.DoesNotContain("ScoreLabel", screen);
+        Assert.DoesNotContain("FinalScore", screen);
+        Assert.DoesNotContain("Share", screen);
+        Assert.Contains("text TutorialComplete", screen);
+        Assert.Contains("text ContinueText: Play", screen);
+        Run("click Continue", "frames 1");
+        Assert.False(DataManager.Instance.IsTutorial);
+        Assert.Equal((1, 0), (DataManager.Instance.CurrentEpisodeData.Id, DataManager.Instance.CurrentLevelData.Id));
+        Assert.Contains("text Speed: 040", Show());
+        Run("click Pause", "click Quit", "click Level2-0", "frames 1");
+        Assert.False(DataManager.Instance.IsTutorial);
+        Assert.Contains("text Speed: 065", Show());
+    }
+}
