@@ -547,7 +547,7 @@ public class DataManager
 			timePassed = currentTime - Instance.PlayerData.LostLiveTime;
 			int rest = ((int)Mathf.Floor (timePassed % maxLivesCountDownSecs));
 			timeTillNextLife = maxLivesCountDownSecs - rest;
-			if (timePassed > maxLivesCountDownSecs) {
+			if (timePassed >= maxLivesCountDownSecs) {
 				int livesToAdd = (int)Mathf.Floor (timePassed / maxLivesCountDownSecs);
 				instance.playerData.LostLiveTime = GetCurrentTime () - rest;
 				instance.playerData.UpgradesData [UpgradesData.ID_LIVES].Amount += livesToAdd;
