@@ -58,6 +58,7 @@ public static class Scenes
         IAPBanner banner = bannerObject.AddComponent<IAPBanner>();
         Set(banner, "priceText", Label("ProPrice", bannerObject, ""));
         Btn("BuyPro", bannerObject, () => banner.OnItemBuyClicked(0));
+        Btn("ClosePromo", bannerObject, banner.DismissDialog);
         Set(shop, "promoBanner", banner);
     }
 
