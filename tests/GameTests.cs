@@ -28,9 +28,7 @@ public class GameTests
             Assert.Equal(3, pile.Length);
             Assert.True(pile[0] != pile[1] && pile[1] != pile[2]);
         }
-        float y = Falling()[0].transform.position.y;
-        Run("frames 10");
-        Assert.True(Falling()[0].transform.position.y < y);
+        Assert.False(Still());
         Assert.NotEqual(Falling()[0].Col, Falling()[1].Col);
     }
 
@@ -194,12 +192,10 @@ public class GameTests
         Run("click Level0-0", "frames 1", "escape");
         Assert.Contains("dialog PauseDialog", Show());
         Assert.Contains("[Ads] banner shown", Log.ToString());
-        float y = Falling()[0].transform.position.y;
-        Run("frames 30");
-        Assert.Equal(y, Falling()[0].transform.position.y);
+        Assert.True(Still());
         Run("escape", "frames 30");
         Assert.DoesNotContain("dialog PauseDialog", Show());
-        Assert.True(Falling()[0].transform.position.y < y);
+        Assert.False(Still());
         Run("click Pause", "click Quit");
         Assert.NotNull(Find<MapController>());
         Assert.Contains("[Ads] interstitial shown", Log.ToString());

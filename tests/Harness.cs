@@ -82,6 +82,14 @@ static class Harness
         symbol.transform.position = new Vector3(Scenes.SlotX(slot), y, 0);
     }
 
+    // Whether the falling pair stays where it is for half a second.
+    public static bool Still()
+    {
+        float y = Falling()[0].transform.position.y;
+        Program.Frames(30);
+        return Falling()[0].transform.position.y == y;
+    }
+
     // A symbol other than the top of the slot's pile and other than a magnet.
     public static int Other(int slot) { return Pile(slot).Count > 0 && Pile(slot).Last().SymbolIndex == 0 ? 1 : 0; }
     public static int Top(int slot) { return Pile(slot).Last().SymbolIndex; }

@@ -31,12 +31,10 @@ public class TutorialTests
         Assert.Equal(new[] { 1, 4, 2, 1 }, new[] { Top(0), Top(1), Top(2), Top(3) });
         Assert.Equal((1, 1), (Falling()[0].SymbolIndex, Falling()[0].Col));
         Assert.Equal((2, 3), (Falling()[1].SymbolIndex, Falling()[1].Col));
-        float y = Falling()[0].transform.position.y;
-        Run("frames 30");
-        Assert.Equal(y, Falling()[0].transform.position.y);
+        Assert.True(Still());
         Run("click HelpOk", "frames 20");
         Assert.DoesNotContain("dialog", Show());
-        Assert.True(Falling()[0].transform.position.y < y);
+        Assert.False(Still());
         Restart(folder);
         DataManager.Instance.Initialize();
         Assert.True(DataManager.Instance.PlayerData.HasSeenTutorial);
@@ -48,9 +46,7 @@ public class TutorialTests
         Start(seenTutorial: false);
         Run("click Level1-0", "frames 1", "click HelpOk");
         Step(0, "left 1", "right 1");
-        float y = Falling()[0].transform.position.y;
-        Run("frames 30");
-        Assert.Equal(y, Falling()[0].transform.position.y);
+        Assert.True(Still());
         Assert.Equal(new[] { 1, 4, 2, 1 }, new[] { Top(0), Top(1), Top(2), Top(3) });
         WinTutorial();
         Assert.DoesNotContain("interstitial shown", Log.ToString());
