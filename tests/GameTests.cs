@@ -99,20 +99,10 @@ public class GameTests
     {
         Start();
         Run("click Level0-0", "frames 1");
-        for (int drop = 1; drop < 9; drop++)
-        {
-            Put(Falling()[0], 0, 5);
-            Put(Falling()[1], 1, 5);
-            Drop();
-        }
+        for (int drop = 1; drop < 9; drop++) DropMagnets();
         Assert.Contains("text Speed: 026", Show());
         DataManager.Instance.CurrentSpeed = DataManager.Instance.CurrentLevelMaxSpeed;
-        for (int drop = 0; drop < 9; drop++)
-        {
-            Put(Falling()[0], 0, 5);
-            Put(Falling()[1], 1, 5);
-            Drop();
-        }
+        for (int drop = 0; drop < 9; drop++) DropMagnets();
         Assert.Contains("text Speed: 026", Show());
         Assert.Equal(39, DataManager.Instance.CurrentSpeed);
     }
@@ -172,9 +162,7 @@ public class GameTests
         Start();
         Run("click Speed0", "frames 1");
         Assert.All(Enumerable.Range(0, 4), slot => Assert.Empty(Pile(slot)));
-        Put(Falling()[0], 0, 5);
-        Put(Falling()[1], 1, 5);
-        Drop();
+        DropMagnets();
         for (int drop = 0; drop < 5; drop++)
         {
             Assert.DoesNotContain("GameOverDialog", Show());

@@ -101,4 +101,12 @@ static class Harness
         Run("swipe down 0");
         Until(() => Falling().Count > 0 && !Falling().Intersect(pair).Any());
     }
+
+    // Drops magnets over slots 0 and 1; with no 4 below, each removes only itself.
+    public static void DropMagnets()
+    {
+        Put(Falling()[0], 0, 5);
+        Put(Falling()[1], 1, 5);
+        Drop();
+    }
 }
