@@ -58,12 +58,12 @@ public static class Program
     /// <summary>A finger swipe that starts over column slot 0 to 3.</summary>
     static void Swipe(string direction, int slot)
     {
-        Vector2 delta = direction == "left" ? new Vector2(-100, 0) : direction == "right" ? new Vector2(100, 0) : new Vector2(0, -100);
         if (direction != "left" && direction != "right" && direction != "down")
         {
             Console.WriteLine("swipe left, right or down");
             return;
         }
+        Vector2 delta = direction == "left" ? new Vector2(-100, 0) : direction == "right" ? new Vector2(100, 0) : new Vector2(0, -100);
         LeanTouch.OnFingerSwipe?.Invoke(new LeanFinger { SwipeDelta = delta, StartScreenPosition = new Vector2(Scenes.SlotX(slot), 300) });
     }
 
