@@ -100,7 +100,8 @@ public static class Program
             screen.AppendLine();
         }
         foreach (Animator hand in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.gameObject.name == "TutorialHand"))
-            screen.AppendLine("tutorial hand over column " + ((hand.transform.position.x - Scenes.SlotX(0)) / 100).ToString("0"));
+            screen.AppendLine("tutorial hand over column " + ((hand.transform.position.x - Scenes.SlotX(0)) / 100).ToString("0")
+                + string.Concat(hand.GetCurrentAnimatorClipInfo(0).Select(info => " swiping " + info.clip.name)));
         IList falling = (IList)typeof(GameController).GetField("currentItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
         foreach (GameSymbol symbol in falling)
             screen.AppendLine("falling " + symbol.Renderer.sprite.name + " over column " + symbol.Col + " at height " + symbol.transform.position.y.ToString("0"));

@@ -34,6 +34,7 @@ public static class Scenes
             Btn("Speed" + s, null, () => map.PlayLevel(-1, s));
         }
         Text mapCredits = Label("MapCredits", null, "");
+        Set(map, "creditsText", mapCredits);
         GameObject background = Obj("DialogBackground", null, false);
 
         IAPDialog shop = Dialog<IAPDialog>("ShopDialog", background);

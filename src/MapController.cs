@@ -1,11 +1,15 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// The levels map, scene 0. It sets up the data at the first start and starts the level that a
-/// map button picks.
+/// The levels map, scene 0. It sets up the data at the first start, shows the player's coins,
+/// plays the music and starts the level that a map button picks.
 /// </summary>
 public class MapController : MonoBehaviour
 {
+    [SerializeField]
+    private Text creditsText;
+
     void Start()
     {
         if (!DataManager.Instance.Initialized)
@@ -16,6 +20,8 @@ public class MapController : MonoBehaviour
         {
             IABHandler.Instance.CheckLoadInterstetial();
         }
+        creditsText.text = DataManager.Instance.PlayerData.Credits + string.Empty;
+        AudioManager.Instance.PlayGameMusic();
     }
 
     /// <summary>

@@ -297,7 +297,8 @@ namespace UnityEngine
             return GameObject.all.Where(g => g.activeInHierarchy && !g.dying).SelectMany(g => g.components.OfType<T>()).ToList();
         }
 
-        // One frame: Start, Update, coroutines, animation events, then scene loads and destroys.
+        // One frame: the scene load asked for since the last frame, Start, Update, coroutines,
+        // animation events, then destroys.
         public static void Step()
         {
             down = pressed;
@@ -305,6 +306,7 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = Time.timeScale / 60f;
             Time.time += Time.deltaTime;
+            if (sceneToLoad != null) LoadScene();
             List<MonoBehaviour> scripts = Live<MonoBehaviour>().Where(s => s.Live).ToList();
             foreach (MonoBehaviour s in scripts)
                 if (!s.started && s.Live)
@@ -317,7 +319,6 @@ namespace UnityEngine
                 if (routines.Contains(r) && r.frame < Time.frameCount && Time.time >= r.until) Advance(r);
             foreach (Animator a in Live<Animator>()) a.Tick();
             down.Clear();
-            if (sceneToLoad != null) LoadScene();
             while (destroying.Count > 0)
             {
                 GameObject g = destroying[0];

@@ -52,6 +52,11 @@ namespace UnityEngine
         public AnimationClip[] animationClips = new AnimationClip[0];
     }
 
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip;
+    }
+
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
@@ -66,6 +71,12 @@ namespace UnityEngine
             clip = runtimeAnimatorController.animationClips.FirstOrDefault(c => c.name == name);
             elapsed = 0;
             sent = 0;
+        }
+
+        // The playing clip, on the one layer there is.
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip } };
         }
 
         // Sends each event of the playing clip to the object's scripts once its time has passed.

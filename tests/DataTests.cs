@@ -7,8 +7,9 @@ public class DataTests
     [Fact]
     public void ANewPlayerIsSetUpAndReadBackAtTheNextStart()
     {
-        string folder = Harness.Restart();
-        DataManager.Instance.Initialize();
+        string folder = Harness.Start();
+        Assert.Contains("text MapCredits: 10", Harness.Show());
+        Assert.Contains("[Audio] play music", Harness.Log.ToString());
         PlayerData player = DataManager.Instance.PlayerData;
         Assert.True(DataManager.Instance.Initialized);
         Assert.Equal(10, player.Credits);

@@ -55,7 +55,7 @@ public class ShopTests
         Assert.DoesNotContain("dialog PromoBanner", Show());
         Start(folder);
         Assert.True(DataManager.Instance.HasPro());
-        Assert.Equal(20, DataManager.Instance.PlayerData.Credits);
+        Assert.Contains("text MapCredits: 20", Show());
         Assert.DoesNotContain("[Ads] banner and interstitial loaded", Log.ToString());
     }
 

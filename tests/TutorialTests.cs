@@ -3,19 +3,20 @@ using static Harness;
 
 public class TutorialTests
 {
-    // Waits for the hand over the slot, then makes the swipes.
-    static void Step(int handSlot, params string[] swipes)
+    // Waits for the hand over the slot, playing that swipe.
+    static void Hand(int handSlot, string swipe)
     {
-        Until(() => Show().Contains("tutorial hand over column " + handSlot));
-        foreach (string swipe in swipes) Run("swipe " + swipe);
+        Until(() => Show().Contains("tutorial hand over column " + handSlot + " swiping " + swipe));
     }
 
+    // Makes each swipe that the hand shows, where it shows it.
     static void WinTutorial()
     {
-        Step(0, "right 0", "right 2", "down 0");
-        Step(0, "right 0");
-        Step(1, "left 1");
-        Step(0, "right 0");
+        foreach ((int slot, string swipe) in new[] { (0, "right"), (2, "right"), (0, "down"), (0, "right"), (1, "left"), (0, "right") })
+        {
+            Hand(slot, swipe);
+            Run("swipe " + swipe + " " + slot);
+        }
         Until(() => Show().Contains("text Title: YOU WIN!"));
     }
 
@@ -23,7 +24,7 @@ public class TutorialTests
     public void ANewPlayersFirstPickOpensTheTutorial()
     {
         string folder = Start(seenTutorial: false);
-        Run("click Level1-0", "frames 1");
+        Run("click Level1-0");
         Assert.True(DataManager.Instance.IsTutorial);
         Assert.Equal(0, DataManager.Instance.TutorialSavedTier);
         Assert.Equal(1, DataManager.Instance.TutorialSavedSpeed);
@@ -45,7 +46,8 @@ public class TutorialTests
     {
         Start(seenTutorial: false);
         Run("click Level1-0", "frames 1", "click HelpOk");
-        Step(0, "left 1", "right 1");
+        Hand(0, "right");
+        Run("swipe left 1", "swipe right 1");
         Assert.True(Still());
         Assert.Equal(new[] { 1, 4, 2, 1 }, new[] { Top(0), Top(1), Top(2), Top(3) });
         WinTutorial();
