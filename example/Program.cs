@@ -30,7 +30,7 @@ public static class Program
         SceneManager.builders[0] = Scenes.Map;
         SceneManager.builders[1] = Scenes.Game;
         Application.LoadLevel(0);
-        Frames(2);
+        Frames(1);
     }
 
     public static void Frames(int count)

@@ -21,7 +21,7 @@ public class GameTests
         Run("click Level0-2");
         Assert.Null(Find<GameController>());
         Level(0, 2).IsLocked = false;
-        Run("click Level0-2", "frames 1");
+        Run("click Level0-2");
         for (int slot = 0; slot < 4; slot++)
         {
             int[] pile = Symbols(slot);
@@ -36,7 +36,7 @@ public class GameTests
     public void ALandingSymbolStacksOrCancelsWithAnEqualOne()
     {
         Start();
-        Run("click Level0-0", "frames 1");
+        Run("click Level0-0");
         Put(Falling()[0], 0, Top(0));
         Put(Falling()[1], 1, Other(1));
         Drop();
@@ -50,7 +50,7 @@ public class GameTests
     {
         Start();
         Level(0, 3).IsLocked = false;
-        Run("click Level0-3", "frames 1");
+        Run("click Level0-3");
         Pile(0)[1].SymbolIndex = 4;
         Put(Falling()[0], 0, 5);
         Put(Falling()[1], 1, 5);
@@ -64,7 +64,7 @@ public class GameTests
     public void ASwipeSwapsTheColumnUnderTheFingerWithItsNeighbour()
     {
         Start();
-        Run("click Level0-0", "frames 1");
+        Run("click Level0-0");
         Put(Falling()[0], 0, Top(0));
         Put(Falling()[1], 3, 5);
         Drop();
@@ -85,7 +85,7 @@ public class GameTests
     public void ASwipeDownDropsThePairAtLeastAtTheDropSpeed()
     {
         Start();
-        Run("click Level0-0", "frames 1");
+        Run("click Level0-0");
         float y = Falling()[0].transform.position.y;
         Run("frames 1");
         Assert.True(y - Falling()[0].transform.position.y < 3);
@@ -98,7 +98,7 @@ public class GameTests
     public void TheSpeedRisesEveryNineDropsUpToTheLevelsMaximum()
     {
         Start();
-        Run("click Level0-0", "frames 1");
+        Run("click Level0-0");
         for (int drop = 1; drop < 9; drop++) DropMagnets();
         Assert.Contains("text Speed: 026", Show());
         DataManager.Instance.CurrentSpeed = DataManager.Instance.CurrentLevelMaxSpeed;
@@ -111,7 +111,7 @@ public class GameTests
     public void EmptyingTheBoardWinsTheLevelAndOpensTheNext()
     {
         string folder = Start();
-        Run("click Level0-0", "frames 1");
+        Run("click Level0-0");
         Put(Falling()[0], 0, Top(0));
         Put(Falling()[1], 1, Top(1));
         Drop();
@@ -126,7 +126,7 @@ public class GameTests
         Assert.Contains("[Leaderboard] progress: level 0 of episode 0", Log.ToString());
         Assert.Contains("[Leaderboard] score 104 on board 0", Log.ToString());
         Assert.Contains("[Ads] interstitial shown", Log.ToString());
-        Run("click Continue", "frames 1", "click Level0-1", "frames 1");
+        Run("click Continue", "click Level0-1");
         Assert.Equal(2, Pile(0).Count);
         Restart(folder);
         DataManager.Instance.Initialize();
@@ -139,7 +139,7 @@ public class GameTests
     {
         Start();
         Level(0, 4).IsLocked = false;
-        Run("click Level0-4", "frames 1");
+        Run("click Level0-4");
         for (int drop = 0; drop < 4; drop++)
         {
             Assert.DoesNotContain("YOU LOOSE!", Show());
@@ -152,7 +152,7 @@ public class GameTests
         Assert.Contains("text FinalScore: 1", Show());
         Assert.Equal(1, Level(0, 4).TopScore);
         Assert.Equal(25, Level(0, 4).TopSpeed);
-        Run("click Continue", "frames 1");
+        Run("click Continue");
         Assert.NotNull(Find<MapController>());
     }
 
@@ -160,7 +160,7 @@ public class GameTests
     public void ASpeedLevelStartsEmptyAndEndsOnlyOnOverflow()
     {
         Start();
-        Run("click Speed0", "frames 1");
+        Run("click Speed0");
         Assert.All(Enumerable.Range(0, 4), slot => Assert.Empty(Pile(slot)));
         DropMagnets();
         for (int drop = 0; drop < 5; drop++)
@@ -177,7 +177,7 @@ public class GameTests
     public void EscapePausesAndResumesAndQuitReturnsToTheMap()
     {
         Start();
-        Run("click Level0-0", "frames 1", "escape");
+        Run("click Level0-0", "escape");
         Assert.Contains("dialog PauseDialog", Show());
         Assert.Contains("[Ads] banner shown", Log.ToString());
         Assert.True(Still());
@@ -193,7 +193,7 @@ public class GameTests
     public void ShareSendsTheScore()
     {
         Start();
-        Run("click Level0-0", "frames 1");
+        Run("click Level0-0");
         Put(Falling()[0], 0, Top(0));
         Put(Falling()[1], 1, 5);
         Drop();

@@ -11,7 +11,7 @@ public class ShopTests
     public void TheShopShowsThePacksByAmountTheCoinsAndThePromoBanner()
     {
         Start();
-        Run("click Shop", "frames 1");
+        Run("click Shop");
         IAPDialog shop = Find<IAPDialog>();
         Assert.Equal(new[] { 10, 50, 100, 150, 200, 250, 500, 1000 }.Select(n => "text Title: X " + n), Lines("text Title: "));
         Assert.Equal("text Price: $0.99", Lines("text Price: ")[0]);
@@ -29,7 +29,7 @@ public class ShopTests
     public void TheBillingAnswersUnpaidAndNothingIsGiven()
     {
         Start();
-        Run("click Shop", "frames 1", "click Buy 3", "click BuyPro");
+        Run("click Shop", "click Buy 3", "click BuyPro");
         Assert.Equal(2, Log.ToString().Split("the billing answered unpaid").Length - 1);
         Assert.Equal(10, DataManager.Instance.PlayerData.Credits);
         Assert.False(DataManager.Instance.HasPro());
@@ -43,14 +43,14 @@ public class ShopTests
     {
         string folder = Start();
         Soomla.Billing.Paid = true;
-        Run("click Shop", "frames 1", "click Buy 0", "frames 20");
+        Run("click Shop", "click Buy 0", "frames 20");
         Assert.Equal(20, DataManager.Instance.PlayerData.Credits);
         Assert.Contains("text CreditsText: 20", Show());
         Assert.Contains("text MapCredits: 20", Show());
         Assert.True(DataManager.Instance.HasPro());
         Assert.Contains("[Ads] all ads cleared", Log.ToString());
         Assert.DoesNotContain("text NoMoreAds", Show());
-        Run("click Close", "frames 20", "click Shop", "frames 1", "click BuyPro", "frames 20");
+        Run("click Close", "frames 20", "click Shop", "click BuyPro", "frames 20");
         Assert.Equal(1, StoreInventory.GetItemBalance("pro_package"));
         Assert.DoesNotContain("dialog PromoBanner", Show());
         Start(folder);
@@ -63,12 +63,12 @@ public class ShopTests
     public void AdsShowForAPlayerWithoutProAndTheMapReloadsTheInterstitial()
     {
         string folder = Start();
-        Run("click Level0-0", "frames 1", "click Pause", "click Quit", "frames 1");
+        Run("click Level0-0", "click Pause", "click Quit");
         Assert.Contains("[Ads] interstitial shown", Log.ToString());
         Assert.Contains("[Ads] interstitial loaded", Log.ToString());
         StoreInventory.GiveItem("pro_package", 1);
         Start(folder);
-        Run("click Level0-0", "frames 1", "click Pause", "click Quit", "frames 1");
+        Run("click Level0-0", "click Pause", "click Quit");
         Assert.DoesNotContain("[Ads] banner and interstitial loaded", Log.ToString());
         Assert.DoesNotContain("interstitial", Log.ToString());
     }
@@ -77,7 +77,7 @@ public class ShopTests
     public void AnalyticsLogTheMenuTheLevelsAndTheScreens()
     {
         Start();
-        Run("click Level1-0", "frames 1");
+        Run("click Level1-0");
         IABHandler.Instance.LogScreen("Shop");
         IABHandler.Instance.LogFacebook();
         Assert.Contains("[Analytics] screen MainMenu", Log.ToString());

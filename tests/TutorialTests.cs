@@ -45,7 +45,7 @@ public class TutorialTests
     public void OnlyTheExpectedSwipesCountAndTheyWinTheTutorial()
     {
         Start(seenTutorial: false);
-        Run("click Level1-0", "frames 1", "click HelpOk");
+        Run("click Level1-0", "click HelpOk");
         Hand(0, "right");
         Run("swipe left 1", "swipe right 1");
         Assert.True(Still());
@@ -58,7 +58,7 @@ public class TutorialTests
     public void TheTutorialsEndPlaysThePickedLevel()
     {
         Start(seenTutorial: false);
-        Run("click Level1-0", "frames 1", "click HelpOk");
+        Run("click Level1-0", "click HelpOk");
         WinTutorial();
         string screen = Show();
         Assert.DoesNotContain("ScoreLabel", screen);
@@ -66,11 +66,11 @@ public class TutorialTests
         Assert.DoesNotContain("Share", screen);
         Assert.Contains("text TutorialComplete", screen);
         Assert.Contains("text ContinueText: Play", screen);
-        Run("click Continue", "frames 1");
+        Run("click Continue");
         Assert.False(DataManager.Instance.IsTutorial);
         Assert.Equal((1, 0), (DataManager.Instance.CurrentEpisodeData.Id, DataManager.Instance.CurrentLevelData.Id));
         Assert.Contains("text Speed: 040", Show());
-        Run("click Pause", "click Quit", "click Level2-0", "frames 1");
+        Run("click Pause", "click Quit", "click Level2-0");
         Assert.False(DataManager.Instance.IsTutorial);
         Assert.Contains("text Speed: 065", Show());
     }
