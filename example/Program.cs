@@ -81,6 +81,12 @@ public static class Program
         button.onClick.Invoke();
     }
 
+    /// <summary>The board's falling pair.</summary>
+    public static IList Falling(GameController game)
+    {
+        return (IList)typeof(GameController).GetField("currentItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+    }
+
     /// <summary>The screen as text: dialogs, texts, buttons, and the board bottom to top with the tutorial's hand.</summary>
     public static string Show()
     {
@@ -102,8 +108,7 @@ public static class Program
         foreach (Animator hand in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.gameObject.name == "TutorialHand"))
             screen.AppendLine("tutorial hand over column " + ((hand.transform.position.x - Scenes.SlotX(0)) / 100).ToString("0")
                 + string.Concat(hand.GetCurrentAnimatorClipInfo(0).Select(info => " swiping " + info.clip.name)));
-        IList falling = (IList)typeof(GameController).GetField("currentItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
-        foreach (GameSymbol symbol in falling)
+        foreach (GameSymbol symbol in Falling(game))
             screen.AppendLine("falling " + symbol.Renderer.sprite.name + " over column " + symbol.Col + " at height " + symbol.transform.position.y.ToString("0"));
         return screen.ToString();
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -61,8 +60,7 @@ static class Harness
     // The falling pair.
     public static List<GameSymbol> Falling()
     {
-        IList items = (IList)typeof(GameController).GetField("currentItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Find<GameController>());
-        return items.Cast<GameSymbol>().ToList();
+        return Program.Falling(Find<GameController>()).Cast<GameSymbol>().ToList();
     }
 
     // The symbols stacked on the column in slot 0 to 3, bottom to top.
