@@ -300,9 +300,9 @@ public class DataManager
 
 	public void InvalidateData()
 	{
-		writeData (fileKeyPath);
 		playerData.IsDirty = true;
 		playerData.LocalChangesCounter++;
+		writeData (fileKeyPath);
 	}
 
 	public void SaveData()
@@ -336,6 +336,7 @@ public class DataManager
 			byte[] rawData = Convert.FromBase64String(data);
 			m = new MemoryStream(rawData);
 			BinaryFormatter bf = new BinaryFormatter ();
+			bf.Binder = new PlayerDataBinder ();
 			object obj = bf.Deserialize(m);
 			Type objType = typeof(PlayerData);
 			if(obj.GetType() == objType)
@@ -367,6 +368,7 @@ public class DataManager
 		{
 			m = new MemoryStream(rawData);
 			BinaryFormatter bf = new BinaryFormatter ();
+			bf.Binder = new PlayerDataBinder ();
 			object obj = bf.Deserialize(m);
 			Type objType = typeof(PlayerData);
 			if(obj.GetType() == objType)
@@ -583,5 +585,18 @@ public class DataManager
 		PlayerPrefs.SetInt ("countRated", --count);
 		PlayerPrefs.Save ();
 		return count <= 0;
+	}
+
+	// A cloud copy comes from outside the app: its formatter makes only the types of the player's data.
+	private class PlayerDataBinder : System.Runtime.Serialization.SerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = typeof(PlayerData).Assembly.GetType (typeName);
+			if (Array.IndexOf (new Type[] { typeof(PlayerData), typeof(UpgradesData), typeof(UpgradeData), typeof(PlayerEpisodeData), typeof(PlayerLevelData) }, type) < 0) {
+				throw new System.Runtime.Serialization.SerializationException (typeName);
+			}
+			return type;
+		}
 	}
 }

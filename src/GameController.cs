@@ -565,9 +565,9 @@ public class GameController : MonoBehaviour {
 
         float startTime = Time.time;
 
-        while (Vector3.Distance(colObject.transform.position, targetPos) > 0.05f) {
-            // Lerp reaches its target 1/8 s after the start. After that, the Distance check ends
-            // the loop.
+        while ((Time.time - startTime) * 8 < 1) {
+            // Lerp reaches its target 1/8 s after the start, and the loop ends then, even when a
+            // newer swap moves the same column: the newer move ends last.
             float progressTime = (Time.time - startTime) * 8;
             colObject.transform.position = Vector3.Lerp(startPos, targetPos, progressTime);
             if (gameObject2Swap != null) {

@@ -90,6 +90,7 @@ public class IAPDialog : MainDialog
         }
         base.ShowDialog();
         creditsGameObject.SetActive(true);
+        startCredits = DataManager.Instance.PlayerData.Credits;
         creditsText.text = DataManager.Instance.PlayerData.Credits + string.Empty;
         if (!DataManager.Instance.HasPro())
         {

@@ -43,10 +43,12 @@ public class ShopTests
     {
         string folder = Start();
         Soomla.Billing.Paid = true;
+        Run("click Shop", "click Close", "frames 20");
+        StoreInventory.GiveItem("currency_coins", 5);
         Run("click Shop", "click Buy 0", "frames 20");
-        Assert.Equal(20, DataManager.Instance.PlayerData.Credits);
-        Assert.Contains("text CreditsText: 20", Show());
-        Assert.Contains("text MapCredits: 20", Show());
+        Assert.Equal(25, DataManager.Instance.PlayerData.Credits);
+        Assert.Contains("text CreditsText: 25", Show());
+        Assert.Contains("text MapCredits: 25", Show());
         Assert.True(DataManager.Instance.HasPro());
         Assert.Contains("[Ads] all ads cleared", Log.ToString());
         Assert.DoesNotContain("text NoMoreAds", Show());
@@ -55,7 +57,7 @@ public class ShopTests
         Assert.DoesNotContain("dialog PromoBanner", Show());
         Start(folder);
         Assert.True(DataManager.Instance.HasPro());
-        Assert.Contains("text MapCredits: 20", Show());
+        Assert.Contains("text MapCredits: 25", Show());
         Assert.DoesNotContain("[Ads] banner and interstitial loaded", Log.ToString());
     }
 

@@ -1,4 +1,8 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 using static Harness;
@@ -92,6 +96,20 @@ public class UnitTests
         DataManager.Instance.Initialize();
         DataManager.Instance.readPlayerDataFromBytes(newerBytes);
         Assert.Equal(50, Level(0, 0).TopScore);
+
+        // A copy of a type other than the player's data is not made at all.
+        MemoryStream foreign = new MemoryStream();
+        new BinaryFormatter().Serialize(foreign, new ForeignCopy());
+        DataManager.Instance.readPlayerDataFromString(Convert.ToBase64String(foreign.ToArray()));
+        DataManager.Instance.readPlayerDataFromBytes(foreign.ToArray());
+        Assert.False(ForeignCopy.Made);
+    }
+
+    [Serializable]
+    class ForeignCopy : IDeserializationCallback
+    {
+        public static bool Made;
+        public void OnDeserialization(object sender) { Made = true; }
     }
 
     [Fact]
