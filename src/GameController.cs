@@ -100,7 +100,7 @@ public class GameController : MonoBehaviour {
 
     private bool gameOver;
 
-    private int tutotialIndex;
+    private int tutorialIndex;
 
     /// <summary>
     /// Each scripted spawn is (column, symbol index). They are used in order, two per drop, until
@@ -118,7 +118,7 @@ public class GameController : MonoBehaviour {
     };
 
     /// <summary>
-    /// There is one list per tutorial step, starting from tutotialIndex 2. Each entry is (column,
+    /// There is one list per tutorial step, starting from tutorialIndex 2. Each entry is (column,
     /// action), where the action is 0 for a left swipe, 1 for a right swipe and 2 for a down swipe.
     /// Entries are removed as the player performs them.
     /// </summary>
@@ -298,8 +298,8 @@ public class GameController : MonoBehaviour {
         tmpStartCols.AddRange(startCols);
         nextItems.Clear();
 
-        // Counts the tutorial sets. The hand hints use tutotialIndex - 2 as their step.
-        tutotialIndex++;
+        // Counts the tutorial sets. The hand hints use tutorialIndex - 2 as their step.
+        tutorialIndex++;
         StartCoroutine("ShowTutorialHandCoroutine");
 
         for (int i = 0; i < noItemsToPull; i++) {
@@ -422,7 +422,7 @@ public class GameController : MonoBehaviour {
                             // itself. Either way, the falling magnet itself is removed.
                             if (gameSymbol.SymbolIndex == 5) {
                                 int noElements = 0;
-                                bool hasDownManget = false;
+                                bool hasDownMagnet = false;
                                 foreach (GameSymbol stackSymbol in colStack) {
                                     noElements++;
                                     if (stackSymbol.SymbolIndex == 4) {
@@ -440,13 +440,13 @@ public class GameController : MonoBehaviour {
                                             }
                                         }
                                         UpdateScore((noElements - 1) * scoreToAdd);
-                                        hasDownManget = true;
+                                        hasDownMagnet = true;
                                         break;
                                     }
                                 }
                                 gameSymbol.transform.SetParent(null);
                                 gameSymbol.Anim.SetTrigger("kill");
-                                if (!hasDownManget) {
+                                if (!hasDownMagnet) {
                                     AudioManager.Instance.PlayMagnetRemoved();
                                 } else {
                                     AudioManager.Instance.PlayTwoMagnets();
@@ -639,20 +639,20 @@ public class GameController : MonoBehaviour {
         bool swapCols = false;
         bool leftRight = false;
         bool swipeDown = false;
-        Vector2 swipeScreenPos = finger.SwipeDelta;
+        Vector2 swipeDelta = finger.SwipeDelta;
         // Whichever axis is larger wins. A left swipe swaps with the column to the left, and a
         // right swipe swaps with the column to the right.
-        if (swipeScreenPos.x < -Mathf.Abs(swipeScreenPos.y)) {
+        if (swipeDelta.x < -Mathf.Abs(swipeDelta.y)) {
             leftRight = true;
             swapCols = true;
             dir = "You swiped left!";
-        } else if (swipeScreenPos.x > Mathf.Abs(swipeScreenPos.y)) {
+        } else if (swipeDelta.x > Mathf.Abs(swipeDelta.y)) {
             leftRight = true;
             swapCols = false;
             dir = "You swiped right!";
-        } else if (swipeScreenPos.y > Mathf.Abs(swipeScreenPos.x)) {
+        } else if (swipeDelta.y > Mathf.Abs(swipeDelta.x)) {
             dir = "You swiped up!";
-        } else if (swipeScreenPos.y < -Mathf.Abs(swipeScreenPos.x)) {
+        } else if (swipeDelta.y < -Mathf.Abs(swipeDelta.x)) {
             dir = "You swiped down!";
             swipeDown = true;
             AudioManager.Instance.PlayMonsterSlide();
@@ -668,8 +668,8 @@ public class GameController : MonoBehaviour {
 
         // During tutorial steps, only the expected action is accepted. Swaps must start on the
         // expected column, and a down swipe counts without any target.
-        if (_IS_TUTORIAL && tutotialIndex - 2 < tutorialActionToMake.Count && tutotialIndex >= 2) {
-            ArrayList actionsForStep = (ArrayList)tutorialActionToMake[tutotialIndex - 2];
+        if (_IS_TUTORIAL && tutorialIndex - 2 < tutorialActionToMake.Count && tutorialIndex >= 2) {
+            ArrayList actionsForStep = (ArrayList)tutorialActionToMake[tutorialIndex - 2];
             if (actionsForStep.Count > 0) {
                 Vector3 currentAction = (Vector3)actionsForStep[0];
                 if ((swipeDown && currentAction.y == 2) || (leftRight && !swapCols && currentAction.y == 1) || (leftRight && swapCols && currentAction.y == 0)) {
@@ -767,19 +767,19 @@ public class GameController : MonoBehaviour {
     }
 
     public void ShowTutorialHand() {
-        int direction = 0;
+        int colIndex = 0;
         int actionType = 0;
 
         // The hand is placed over the expected column, and dropping pauses until the player
         // responds.
-        if (tutotialIndex >= 2) {
-            if (tutotialIndex - 2 < tutorialActionToMake.Count) {
-                ArrayList actionsForStep = (ArrayList)tutorialActionToMake[tutotialIndex - 2];
+        if (tutorialIndex >= 2) {
+            if (tutorialIndex - 2 < tutorialActionToMake.Count) {
+                ArrayList actionsForStep = (ArrayList)tutorialActionToMake[tutorialIndex - 2];
                 if (actionsForStep.Count > 0) {
                     Vector3 currentAction = (Vector3)actionsForStep[0];
-                    direction = (int)currentAction.x;
+                    colIndex = (int)currentAction.x;
                     actionType = (int)currentAction.y;
-                    tutorialHandObject.transform.position = new Vector3(colObjects[direction].transform.position.x, tutorialHandObject.transform.position.y, tutorialHandObject.transform.position.z);
+                    tutorialHandObject.transform.position = new Vector3(colObjects[colIndex].transform.position.x, tutorialHandObject.transform.position.y, tutorialHandObject.transform.position.z);
                     isTutorialPause = true;
                     StartCoroutine("ActivateHandCoroutine", actionType);
                 }
