@@ -672,8 +672,8 @@ public class GameController : MonoBehaviour {
             ArrayList actionsForStep = (ArrayList)tutorialActionToMake[tutorialIndex - 2];
             if (actionsForStep.Count > 0) {
                 Vector3 currentAction = (Vector3)actionsForStep[0];
-                if ((swipeDown && currentAction.y == 2) || (leftRight && !swapCols && currentAction.y == 1) || (leftRight && swapCols && currentAction.y == 0)) {
-                    if (swipeDown && currentAction.y == 2) {
+                if ((swipeDown && currentAction.y == ACTION_SWIPE_DOWN) || (leftRight && !swapCols && currentAction.y == ACTION_SWIPE_RIGHT) || (leftRight && swapCols && currentAction.y == ACTION_SWIPE_LEFT)) {
+                    if (swipeDown && currentAction.y == ACTION_SWIPE_DOWN) {
                         actionsForStep.RemoveAt(0);
                     }
                     if (leftRight) {
