@@ -262,10 +262,10 @@ public class DataManager
 	private void InitializeUpgradesData()
 	{
 		UpgradesData upgs = new UpgradesData ();
-		upgs.PowerUpsList = new UpgradeData[1];
+		upgs.PowerUpsList = new UpgradeData[UpgradesData.MAX_POWER_UPS];
 		playerData.UpgradesData = upgs;
 		playerData.UpgradesData.AddedBonusesFlags = new bool[1];
-		playerData.UpgradesData [0] = new UpgradeData (0, 5, 10);
+		playerData.UpgradesData [UpgradesData.ID_LIVES] = new UpgradeData (UpgradesData.ID_LIVES, maxLives, 10);
 	}
 
 	public void PlayLevel(int speed, int tier, bool saveId)
@@ -338,8 +338,7 @@ public class DataManager
 			BinaryFormatter bf = new BinaryFormatter ();
 			bf.Binder = new PlayerDataBinder ();
 			object obj = bf.Deserialize(m);
-			Type objType = typeof(PlayerData);
-			if(obj.GetType() == objType)
+			if(obj.GetType() == typeof(PlayerData))
 			{
 				PlayerData cloudPlayerData = (PlayerData)obj;
 				long counter = cloudPlayerData.LocalChangesCounter;
@@ -370,8 +369,7 @@ public class DataManager
 			BinaryFormatter bf = new BinaryFormatter ();
 			bf.Binder = new PlayerDataBinder ();
 			object obj = bf.Deserialize(m);
-			Type objType = typeof(PlayerData);
-			if(obj.GetType() == objType)
+			if(obj.GetType() == typeof(PlayerData))
 			{
 				PlayerData cloudPlayerData = (PlayerData)obj;
 				long counter = cloudPlayerData.LocalChangesCounter;
@@ -436,8 +434,7 @@ public class DataManager
 			{
 				BinaryFormatter bf = new BinaryFormatter();
 				object obj = bf.Deserialize	(fs);
-				Type objType = typeof(PlayerData);
-				if(obj.GetType() == objType)
+				if(obj.GetType() == typeof(PlayerData))
 				{
 					playerData = (PlayerData)obj;
 				}
@@ -489,10 +486,10 @@ public class DataManager
 		}
 		InvalidateData ();
 
-		SubmitToLeaderBoad();
+		SubmitToLeaderBoard();
 	}
 
-	public void SubmitToLeaderBoad()
+	public void SubmitToLeaderBoard()
 	{
 		int id = 0;
 		float score = 0;
@@ -535,8 +532,7 @@ public class DataManager
 	public int GetCurrentTime()
 	{
 		TimeSpan span = DateTime.UtcNow - new DateTime(1970, 1, 1);
-		int currentTimeMs =  (int)span.TotalSeconds;
-		return currentTimeMs;
+		return (int)span.TotalSeconds;
 	}
 
 	public bool CheckAddLives(out int timePassed, out int timeTillNextLife, out bool hasMaxLives)
