@@ -204,7 +204,7 @@ public class GameController : MonoBehaviour {
         // into currentItems and then builds the following set.
         GenerateDropSet();
 
-        uiElements.speedText.text = string.Format("{0:000}", (int)baseSpeed) + string.Empty;
+        uiElements.speedText.text = string.Format("{0:000}", (int)baseSpeed);
     }
 
     /// <summary>
@@ -756,7 +756,7 @@ public class GameController : MonoBehaviour {
                 baseSpeed += speedToAdd;
 
                 moveSymbolBy = gameSymbolHeight * DataManager.Instance.CurrentSpeed;
-                uiElements.speedText.text = string.Format("{0:000}", (int)baseSpeed) + string.Empty;
+                uiElements.speedText.text = string.Format("{0:000}", (int)baseSpeed);
             }
         }
     }

@@ -172,7 +172,7 @@ public class GameUiController : MonoBehaviour {
 		}
 		catch(System.Exception e)
 			{
-				Debug.Log(string.Empty + e.Message);
+				Debug.Log(e.Message);
 			}
 
 		yield return null;

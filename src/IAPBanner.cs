@@ -37,7 +37,7 @@ public class IAPBanner : MonoBehaviour
     {
         var v = StoreInfo.GetPurchasableItemWithProductId(CoinsAsset.NO_ADS_LIFETIME_PRODUCT_ID);
         MarketItem m = ((PurchaseWithMarket)v.PurchaseType).MarketItem;
-        priceText.text = m.MarketPriceAndCurrency.ToLower() + string.Empty;
+        priceText.text = m.MarketPriceAndCurrency.ToLower();
     }
 
     public void ShowDialog()

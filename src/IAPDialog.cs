@@ -69,7 +69,7 @@ public class IAPDialog : MainDialog
             VirtualCurrencyPack v = currencyList[i];
             MarketItem m = ((PurchaseWithMarket)v.PurchaseType).MarketItem;
             scriptEntry.SetPriceText(m.MarketPriceAndCurrency + string.Empty);
-            scriptEntry.SetTitleText("X " + v.CurrencyAmount + string.Empty);
+            scriptEntry.SetTitleText("X " + v.CurrencyAmount);
             int tempIndex = i;
             scriptEntry.buyButton.onClick.AddListener(() =>
             {
